@@ -59,6 +59,7 @@ namespace GHI.Premium.Net
         public bool IsOpen;
         public WiFiRS9110(SPI.SPI_module spi, Cpu.Pin cs, Cpu.Pin irq, Cpu.Pin reset, uint khz) { }
         public void Open() => IsOpen = true;
+
         public WiFiNetworkInfo[] Scan(string ssid)
         {
             var inRange = (System.Environment.GetEnvironmentVariable("WIFI_IN_RANGE") + "").Split('=');
