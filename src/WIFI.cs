@@ -34,7 +34,7 @@ namespace WIFI
 
             // Set wifi IP address to static
             _wifi.NetworkInterface.EnableStaticIP("203.0.113.58", "255.255.254.0", "203.0.113.1");
-            ((GHI.Premium.Net.NetworkInterfaceExtension)_wifi).NetworkAddressChanged += new NetworkInterfaceExtension.NetworkAddressChangedEventHandler(wifi_NetworkAddressChanged);
+            _wifi.NetworkAddressChanged += new NetworkInterfaceExtension.NetworkAddressChangedEventHandler(wifi_NetworkAddressChanged);
             _wifi.WirelessConnectivityChanged += new WiFiRS9110.WirelessConnectivityChangedEventHandler(wifi_WirelessConnectivityChanged);
 
             NetworkInterfaceExtension.AssignNetworkingStackTo(_wifi);
