@@ -85,9 +85,9 @@ namespace WIFI
         {
             
             string ip = _wifi.NetworkInterface.IPAddress;
-            int rsi = e.NetworkInformation.RSSI;
+            int rssi = e.NetworkInformation.RSSI;
             
-            _anEventQ.Add(HSM.Signal.INTERNET_CONNECTED, rsi, ip);
+            _anEventQ.Add(HSM.Signal.INTERNET_CONNECTED, rssi, ip);
 
         }
 
